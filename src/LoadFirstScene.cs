@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class loadFirstScene : MonoBehaviour
+{
+    public loadFirstScene()
+    {
+    }
+
+    private void Start()
+    {
+        // Ads are set up and scene 1 is loaded half a second after start.
+        base.Invoke("loadScene", 0.5f);
+    }
+
+    private void loadScene()
+    {
+        AdsWrapper.Initialize();
+        SceneManager.LoadScene(1);
+    }
+}
