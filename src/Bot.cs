@@ -44,8 +44,7 @@ public class Bot : MonoBehaviour
     public AudioSource audioSorce;
 
     /// <summary>
-    /// Loops until a ray from above lands on the ground layer, retrying from random positions; a
-    /// miss of all colliders retries the same point and never ends.
+    /// Loops until a ray from above lands on the ground layer, retrying from random positions.
     /// </summary>
     public Vector3 LaunchRayGround()
     {
@@ -62,6 +61,10 @@ public class Bot : MonoBehaviour
                 {
                     start = main.randPos();
                 }
+            }
+            else
+            {
+                start = main.randPos();
             }
         }
     }
@@ -118,9 +121,6 @@ public class Bot : MonoBehaviour
             }
         }).AddTo(this);
         StartCoroutine(crtCheckActive());
-        // isActive may already be true, and its subscription fires on subscribe too, so coroutines
-        // can start twice here.
-        if (isActive.Value) startCrt();
     }
 
     void startCrt()
