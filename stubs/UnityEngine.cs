@@ -125,7 +125,7 @@ public class GameObject : Object
                 f.SetValue(c, Activator.CreateInstance(f.FieldType));
         c.gameObject = this;
         components.Add(c);
-        if (!Engine.building && activeInHierarchy) { c.awoken = true; c.Call("Awake"); }
+        if (!Engine.building && activeInHierarchy) Wake();
         return c;
     }
 
