@@ -4,10 +4,6 @@ using System;
 
 public class Attackable : MonoBehaviour
 {
-    public Attackable()
-    {
-    }
-
     public FloatReactiveProperty HP;
     public BoolReactiveProperty isDestroy;
     [HideInInspector]

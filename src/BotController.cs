@@ -16,7 +16,7 @@ public class BotController : MonoBehaviour {
     }
 
     public Bot CreatBot(GameObject prefab, Vector3 position, string name_ob) {
-        GameObject bot = Instantiate(prefab) as GameObject;
+        GameObject bot = Instantiate(prefab);
         bot.transform.parent = transformBotParent;
         bot.transform.position = position;
         // Adding the creation time keeps names distinct, for example "Wolf12.5".

@@ -3,14 +3,10 @@ using UnityEngine.SceneManagement;
 
 public class loadFirstScene : MonoBehaviour
 {
-    public loadFirstScene()
-    {
-    }
-
     private void Start()
     {
         // Ads are set up and scene 1 is loaded half a second after start.
-        base.Invoke("loadScene", 0.5f);
+        Invoke("loadScene", 0.5f);
     }
 
     private void loadScene()
